@@ -62,7 +62,7 @@ namespace Talverix.Core.Internal {
             if (response.StatusCode == HttpStatusCode.Unauthorized && NewTokenNeeded(response.Request))
                 response = RetryWithNewToken(response.Request);
 
-            if (!response.IsSuccessful())
+            if (!response.IsSuccessful)
                 return FailedResponseToTalverixResponse<T>(response);
 
             return SuccessfulResponseToTalverixResponse<T>(response);
@@ -85,7 +85,7 @@ namespace Talverix.Core.Internal {
         internal IRestResponse RetryWithNewToken(IRestRequest req) {
             // A 401 from the refresh call is treated as an expired refresh token.
             IRestResponse refreshResponse = RestClient.Execute((RestSharpRequest<TalverixUser.LoginResponse>) TalverixUser.NewAccessTokenRequest());
-            if (!refreshResponse.IsSuccessful()) {
+            if (!refreshResponse.IsSuccessful) {
                 if (refreshResponse.StatusCode == HttpStatusCode.Unauthorized) {
                     refreshResponse = HandleExpiredRefreshToken(TalverixUser.CurrentUser);
                 } else {
@@ -109,7 +109,7 @@ namespace Talverix.Core.Internal {
             if (currentUser.Guest) {
                 var request = (RestSharpRequest<TalverixUser.LoginResponse>) TalverixUser.LoginRequest(currentUser.Username, currentUser.Password);
                 var refreshResponse = RestClient.Execute(request);
-                if (refreshResponse.IsSuccessful()) {
+                if (refreshResponse.IsSuccessful) {
                     Timber.Tag(TAG).Log(LogLevel.Debug, "new refresh token for guest user by logging-in with user pass");
                     TalverixUser.SaveLoginInfo(refreshResponse.Content);
                     return refreshResponse;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Talverix.Core.Internal;
-using Newtonsoft.Json.Linq;
 
 namespace Talverix.Core.Public
 {
@@ -19,7 +18,7 @@ namespace Talverix.Core.Public
         /// The response payload is ignored; the body is the elapsed time, read once the reply
         /// arrives.
         /// </summary>
-        internal override int InstantiateBody(JToken responseJson)
+        internal override int InstantiateBody(TalverixJNode responseJson)
         {
             Watch.Stop();
             // Cast to int is fine for any realistic round trip, since int milliseconds cover about

@@ -1,0 +1,6 @@
+namespace Talverix.Core.Internal
+{
+    internal interface ILongRunningSocket
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Talverix.Core.Internal
+{
+    internal static class JsonUtil
+    {
+        internal static TalverixJNode JNodeFromObject(object value)
+        {
+            return TalverixJsonNetJNode.FromObject(value);
+        }
+    }
+}

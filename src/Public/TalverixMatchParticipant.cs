@@ -1,0 +1,6 @@
+namespace Talverix.Core.Public
+{
+    public class TalverixMatchParticipant
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Talverix.Utilities
+{
+    internal enum ClientErrorStatusCode
+    {
+        RequestTimeout = 408
+    }
+}
