@@ -88,6 +88,7 @@ namespace Talverix.Core.Internal {
             if (!refreshResponse.IsSuccessful) {
                 if (refreshResponse.StatusCode == HttpStatusCode.Unauthorized) {
                     refreshResponse = HandleExpiredRefreshToken(TalverixUser.CurrentUser);
+                    req.AccessTokenHeader().Value = "Bearer " + TalverixUser.LoginInfo.AccessToken;
                 } else {
                     Timber.Tag(TAG).Log(LogLevel.Error, refreshResponse.ErrorException, "new token failed. code: '{0}', content:\n {1}", refreshResponse.StatusCode, refreshResponse.Content);
                     return null;
