@@ -81,8 +81,15 @@ namespace Talverix.Tests
             var silentNetwork = new RestSharpNetwork(TalverixClient.Json, "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
             silentNetwork.RestClient.Timeout = 300;
             var timedOut = silentNetwork.ExecuteRestRequest(new RestSharpRequest<string>("profile", Method.GET));
-            silent.Stop();
             Assert.Equal(408, timedOut.Code);
+
+            // A 401 whose token refresh times out ends as that timeout.
+            StoreUser("alice", "alice-password", false);
+            var staleRequest = new RestSharpRequest<string>("profile", Method.GET);
+            staleRequest.AddHeader("Authorization", "Bearer stale");
+            var refreshTimedOut = silentNetwork.RawResponseToTalverixResponse<string>(new RestResponse { StatusCode = HttpStatusCode.Unauthorized, Request = staleRequest });
+            silent.Stop();
+            Assert.Equal(408, refreshTimedOut.Code);
         }
     }
 }

@@ -57,8 +57,9 @@ namespace Talverix.Core.Internal {
                     response.StatusCode, response.Content);
 
             // A 401 gets one refresh-and-retry, and only for a non-login request that carried a
-            // non-empty token. The retried response replaces the original. This may throw
-            // InvalidOperationException when the refresh token itself is rejected.
+            // non-empty token. The retried response, or the refresh call's own failure, replaces the
+            // original. This may throw InvalidOperationException when the refresh token itself is
+            // rejected.
             if (response.StatusCode == HttpStatusCode.Unauthorized && NewTokenNeeded(response.Request))
                 response = RetryWithNewToken(response.Request);
 
@@ -91,7 +92,7 @@ namespace Talverix.Core.Internal {
                     req.AccessTokenHeader().Value = "Bearer " + TalverixUser.LoginInfo.AccessToken;
                 } else {
                     Timber.Tag(TAG).Log(LogLevel.Error, refreshResponse.ErrorException, "new token failed. code: '{0}', content:\n {1}", refreshResponse.StatusCode, refreshResponse.Content);
-                    return null;
+                    return refreshResponse;
                 }
             } else {
                 Timber.Tag(TAG).Log(LogLevel.Debug, "new token received");
