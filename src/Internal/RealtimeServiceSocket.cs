@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Timers;
 using Talverix.Core.Public;
@@ -18,7 +19,7 @@ namespace Talverix.Core.Internal
         internal Queue<AbsRealtimeServiceRequest> sendQueue = new Queue<AbsRealtimeServiceRequest>();
         internal AbsRealtimeServiceMessageHandler AbsMessageHandler { get; set; }
         internal IDictionary<string, AbsRealtimeServiceRequest> pendingRequests =
-            new Dictionary<string, AbsRealtimeServiceRequest>();
+            new ConcurrentDictionary<string, AbsRealtimeServiceRequest>();
 
         /// <summary>
         /// Timer period in milliseconds.
@@ -166,10 +167,10 @@ namespace Talverix.Core.Internal
                     IDictionary<string, string> headers = new Dictionary<string, string>(_perStompMessageHeaders);
                     headers.Add("destination", request.Destination);
                     StompMessage message = new StompMessage("SEND", headers, request.JsonData.ToString());
-                    TalverixStompWS.SendMessage(message);
-                    // A request becomes pending only after it has been sent, so its response
-                    // cannot arrive before the entry exists.
+                    // A request becomes pending before it is sent, so its response, read on the
+                    // receive thread, cannot arrive before the entry exists.
                     pendingRequests.Add(request.JsonData["clientRequestId"].AsString, request);
+                    TalverixStompWS.SendMessage(message);
                 }
 
             }
@@ -231,7 +232,7 @@ namespace Talverix.Core.Internal
         {
             // An overlapping tick returns at once instead of waiting, so only one tick runs
             // ProcessQueues at a time.
-            if (!Monitor.TryEnter(RealtimeTimerTask))
+            if (!Monitor.TryEnter(state))
                 return;
 
             try{
@@ -243,7 +244,7 @@ namespace Talverix.Core.Internal
             } 
             finally
             {
-                Monitor.Exit(RealtimeTimerTask);
+                Monitor.Exit(state);
             }
         }
     }
