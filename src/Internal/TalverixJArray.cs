@@ -14,7 +14,7 @@ namespace Talverix.Core.Internal
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return ((IEnumerable<TalverixJNode>) this).GetEnumerator();
+            return GetEnumerator();
         }
 
         public abstract void Add(TalverixJNode item);

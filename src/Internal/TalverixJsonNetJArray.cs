@@ -54,7 +54,7 @@ namespace Talverix.Core.Internal
 
         public override void Clear()
         {
-            ((IList<JToken>)_jArray).Clear();
+            _jArray.Clear();
         }
 
         public override bool Contains(TalverixJNode item)
@@ -84,7 +84,7 @@ namespace Talverix.Core.Internal
 
         public override int IndexOf(TalverixJNode item)
         {
-            return ((IList<JToken>)_jArray).IndexOf(((TalverixJsonNetJNode)item)._jToken);
+            return _jArray.IndexOf(((TalverixJsonNetJNode)item)._jToken);
         }
 
         public override void Insert(int index, TalverixJNode item)
@@ -94,12 +94,12 @@ namespace Talverix.Core.Internal
 
         public override bool Remove(TalverixJNode item)
         {
-            return ((IList<JToken>)_jArray).Remove(((TalverixJsonNetJNode)item)._jToken);
+            return _jArray.Remove(((TalverixJsonNetJNode)item)._jToken);
         }
 
         public override void RemoveAt(int index)
         {
-            ((IList<JToken>)_jArray).RemoveAt(index);
+            _jArray.RemoveAt(index);
         }
     }
 }
