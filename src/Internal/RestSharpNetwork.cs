@@ -128,8 +128,8 @@ namespace Talverix.Core.Internal {
         internal ITalverixResponse<T> SuccessfulResponseToTalverixResponse<T>(IRestResponse response) {
             // For T of object the body is ignored and default is returned. For string the raw
             // content is returned. Any other type is deserialized from JSON.
-            T bodyType = typeof (T) == typeof (object) ? default(T) : (typeof (T) == typeof (string)) ? (T) (object) response.Content : Json.FromJson<T>(response.Content);
-            return TalverixResponse<T>.Success((int)response.StatusCode, bodyType);
+            T body = typeof (T) == typeof (object) ? default(T) : (typeof (T) == typeof (string)) ? (T) (object) response.Content : Json.FromJson<T>(response.Content);
+            return TalverixResponse<T>.Success((int)response.StatusCode, body);
         }
 
         internal ITalverixResponse<T> FailedResponseToTalverixResponse<T>(IRestResponse response) {
