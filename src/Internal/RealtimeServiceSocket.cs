@@ -180,8 +180,7 @@ namespace Talverix.Core.Internal
         {
             // A new id is made on every call, so sending the same request object again replaces
             // its earlier id.
-            Guid uuid = Guid.NewGuid();
-            string clientRequestId = uuid.ToString();
+            string clientRequestId = Guid.NewGuid().ToString();
 
             realtimeRequest.JsonData["clientRequestId"] = clientRequestId;
             lock (sendQueue)
